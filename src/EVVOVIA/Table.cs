@@ -60,7 +60,7 @@ namespace EVVOVIA
             }
         }
 
-        public static Table from_file(FileStream stream)
+        public static Table from_file(Stream stream)
         {
             // Disposing the reader also closes the caller's stream.
             using (StreamReader reader = new StreamReader(stream))
