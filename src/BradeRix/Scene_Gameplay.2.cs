@@ -262,8 +262,10 @@ namespace BradeRix
 
             empty.SetData(posters);
 
-            griglia = new RenderTarget2D(GraphicsDevice, 1280, 720, false, SurfaceFormat.Color, DepthFormat.None, 1, RenderTargetUsage.PreserveContents);
-            color_back = new RenderTarget2D(GraphicsDevice, level.sizex * tileSize, level.sizey * tileSize, false, SurfaceFormat.Color, DepthFormat.None, 1, RenderTargetUsage.PreserveContents);
+            // No multisampling: MonoGame takes a count of 1 as a multisampled target, which stays
+            // empty here.
+            griglia = new RenderTarget2D(GraphicsDevice, 1280, 720, false, SurfaceFormat.Color, DepthFormat.None, 0, RenderTargetUsage.PreserveContents);
+            color_back = new RenderTarget2D(GraphicsDevice, level.sizex * tileSize, level.sizey * tileSize, false, SurfaceFormat.Color, DepthFormat.None, 0, RenderTargetUsage.PreserveContents);
 
             GraphicsDevice.SetRenderTarget(griglia);
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
