@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using EVVOVIA;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -90,6 +91,82 @@ namespace BradeRix.Tests
                     Assert.Equal(font.MeasureString(texts[i]).ToPoint(), areas[i].Size);
                 Assert.InRange(areas[0].Center.X, 639, 641);
                 Assert.InRange(areas[0].Center.Y, 359, 361);
+            });
+        }
+
+        [Fact]
+        public void TitleMenu_KeysAndClickedLabelsChooseTheScene()
+        {
+            Play(game => Assert.IsType<Scene_Gameplay>(Press(game, Keys.Enter)));
+            Play(game => Assert.IsType<Scene_Credits>(Press(game, Keys.C)));
+            Play(game =>
+            {
+                bool exited = false;
+                game.Exiting += (sender, args) => exited = true;
+                Press(game, Keys.Escape);
+                Assert.True(exited);
+            });
+            Play(game => Assert.IsType<Scene_Gameplay>(ClickLabel(game, 0)));
+            Play(game => Assert.IsType<Scene_Credits>(ClickLabel(game, 1)));
+        }
+
+        [Fact]
+        public void PlayASheet_TheMovesPaintItAndAfterTheWinSheetTwoFollows()
+        {
+            Play(game =>
+            {
+                Scene play = Press(game, Keys.Enter);
+                Table level = (Table)Get(play, "level");
+                Player player = (Player)Get(play, "player");
+                Assert.Equal((1, 4, 3), ((int)Get(play, "_level_index"), level.sizex, level.sizey));
+                Assert.Equal((0, 0, 1), (player.X, player.Y, player.C));
+
+                RuleTests.Walk(play, Keys.Right, Keys.Right, Keys.Right, Keys.Down, Keys.Down, Keys.Left, Keys.Left);
+                Assert.Equal(0, (int)Get(play, "wait"));
+                RuleTests.Walk(play, Keys.Left);
+                Assert.Equal(9, player.scia_disegno.Count);
+                Assert.All(player.scia_disegno, piece => Assert.Equal(1, piece.color));
+                Assert.Equal(60, (int)Get(play, "wait"));
+
+                // 60 frames of wait, then 50 of fade out.
+                for (int frame = 0; frame < 110; frame++)
+                    game.RunOneFrame();
+                Assert.Equal(2, (int)Get(play, "_level_index"));
+                Assert.Equal(5, ((Table)Get(play, "level")).sizex);
+            });
+        }
+
+        [Fact]
+        public void OnASheet_F2SkipsToTheNextAndEscapeReturnsToTheTitle()
+        {
+            Play(game =>
+            {
+                Scene play = Press(game, Keys.Enter);
+                Assert.Same(play, Press(game, Keys.F2));
+                Assert.Equal(2, (int)Get(play, "_level_index"));
+                Assert.IsType<Scene_Title>(Press(game, Keys.Escape));
+            });
+        }
+
+        [Fact]
+        public void AfterTheLastSheet_TheEndScreenLeadsToTheCredits()
+        {
+            Play(game =>
+            {
+                Press(game, Keys.Enter);
+                Press(game, Keys.F2);
+                Assert.IsType<Scene_End>(Press(game, Keys.F2));
+                Assert.IsType<Scene_Credits>(Press(game, Keys.Enter));
+            });
+        }
+
+        [Fact]
+        public void Credits_EnterGoesBackToTheMenu()
+        {
+            Play(game =>
+            {
+                Assert.IsType<Scene_Credits>(Press(game, Keys.C));
+                Assert.IsType<Scene_Title>(Press(game, Keys.Enter));
             });
         }
     }
