@@ -121,9 +121,9 @@ namespace BradeRix.Tests
                 Assert.Equal((1, 4, 3), ((int)Get(play, "_level_index"), level.sizex, level.sizey));
                 Assert.Equal((0, 0, 1), (player.X, player.Y, player.C));
 
-                RuleTests.Walk(play, Keys.Right, Keys.Right, Keys.Right, Keys.Down, Keys.Down, Keys.Left, Keys.Left);
+                RuleTests.Walk(play, RuleTests.SheetOne[..^1]);
                 Assert.Equal(0, (int)Get(play, "wait"));
-                RuleTests.Walk(play, Keys.Left);
+                RuleTests.Walk(play, RuleTests.SheetOne[^1]);
                 Assert.Equal(9, player.scia_disegno.Count);
                 Assert.All(player.scia_disegno, piece => Assert.Equal(1, piece.color));
                 Assert.Equal(60, (int)Get(play, "wait"));

@@ -14,6 +14,11 @@ namespace BradeRix.Tests
     /// </summary>
     public class RuleTests
     {
+        /// <summary>
+        /// The walk from the start bucket that paints all of sheet 1.
+        /// </summary>
+        internal static readonly Keys[] SheetOne = { Keys.Right, Keys.Right, Keys.Right, Keys.Down, Keys.Down, Keys.Left, Keys.Left, Keys.Left };
+
         internal static void Walk(Scene play, params Keys[] keys)
         {
             foreach (Keys key in keys)
@@ -119,7 +124,7 @@ namespace BradeRix.Tests
                 Scene play = Press(game, Keys.Enter);
                 // The sheet's second cell now wants yellow, and the whole walk paints cyan.
                 ((Table)Get(play, "level"))[1, 0, 0] = 2;
-                Walk(play, Keys.Right, Keys.Right, Keys.Right, Keys.Down, Keys.Down, Keys.Left, Keys.Left, Keys.Left);
+                Walk(play, SheetOne);
                 Assert.False((bool)Call(play, "check_win"));
                 Assert.Equal(0, (int)Get(play, "wait"));
             });
