@@ -65,6 +65,17 @@ namespace BradeRix.Tests
             return SceneOf(game);
         }
 
+        /// <summary>
+        /// The walk from the start bucket that paints all of sheet 1.
+        /// </summary>
+        internal static readonly Keys[] SheetOne = { Keys.Right, Keys.Right, Keys.Right, Keys.Down, Keys.Down, Keys.Left, Keys.Left, Keys.Left };
+
+        internal static void Walk(Scene play, params Keys[] keys)
+        {
+            foreach (Keys key in keys)
+                Call(play, "process_input", key);
+        }
+
         static Scene ClickLabel(Game1 game, int index)
         {
             Point centre = ((Rectangle[])Get(SceneOf(game), "areas"))[index].Center;
@@ -121,9 +132,9 @@ namespace BradeRix.Tests
                 Assert.Equal((1, 4, 3), ((int)Get(play, "_level_index"), level.sizex, level.sizey));
                 Assert.Equal((0, 0, 1), (player.X, player.Y, player.C));
 
-                RuleTests.Walk(play, RuleTests.SheetOne[..^1]);
+                Walk(play, SheetOne[..^1]);
                 Assert.Equal(0, (int)Get(play, "wait"));
-                RuleTests.Walk(play, RuleTests.SheetOne[^1]);
+                Walk(play, SheetOne[^1]);
                 Assert.Equal(9, player.scia_disegno.Count);
                 Assert.All(player.scia_disegno, piece => Assert.Equal(1, piece.color));
                 Assert.Equal(60, (int)Get(play, "wait"));

@@ -14,17 +14,6 @@ namespace BradeRix.Tests
     /// </summary>
     public class RuleTests
     {
-        /// <summary>
-        /// The walk from the start bucket that paints all of sheet 1.
-        /// </summary>
-        internal static readonly Keys[] SheetOne = { Keys.Right, Keys.Right, Keys.Right, Keys.Down, Keys.Down, Keys.Left, Keys.Left, Keys.Left };
-
-        internal static void Walk(Scene play, params Keys[] keys)
-        {
-            foreach (Keys key in keys)
-                Call(play, "process_input", key);
-        }
-
         static bool Step(Player player, int x, int y, int color)
         {
             player.X = x;
