@@ -62,6 +62,7 @@ namespace BradeRix
 
         private void process_scene_change(string p)
         {
+            Scene old = scene;
             switch (p)
             {
                 case "gameplay":
@@ -85,6 +86,9 @@ namespace BradeRix
 
 
             }
+
+            if (scene != old)
+                old.UnloadContent();
 
             // LoadContent must come before Initialize, because the scenes measure text with fonts
             // loaded there.

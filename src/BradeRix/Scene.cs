@@ -93,6 +93,15 @@ namespace BradeRix
             h = Content.Load<SpriteFont>("Cursive");
         }
 
+        /// <summary>
+        /// Releases what LoadContent made; Game1 calls it on the scene it replaces.
+        /// </summary>
+        public virtual void UnloadContent()
+        {
+            white.Dispose();
+            spriteBatch.Dispose();
+        }
+
         public virtual void Update(GameTime gameTime)
         {
             // When wait reaches zero a 50-frame fade out starts; nothing else runs until it ends.

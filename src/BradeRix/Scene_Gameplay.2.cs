@@ -206,7 +206,14 @@ namespace BradeRix
             UpdatePlayerColor(); //check for color cells
             player.UpdatePosition(); //snap position
 
-            // Clearing griglia makes Draw rebuild every cached texture for the new level size.
+            // Clearing griglia makes Draw rebuild every cached texture for the new level size; the
+            // old ones are released first.
+            if (griglia != null)
+            {
+                griglia.Dispose();
+                color_back.Dispose();
+                bordo_totale.Dispose();
+            }
             griglia = null;
             // Centres the board on the 1280x720 screen. Even heights are treated as one row
             // shorter. Example: 10x7 at 80 px gives (640-400, 360-280) = (240, 80). A 10x8 board
@@ -279,6 +286,7 @@ namespace BradeRix
                     spriteBatch.Draw(empty, new Vector2((float)(i * sizex + offsetx), (float)(j * sizex + offsety)), Color.White);
             spriteBatch.End();
             GraphicsDevice.SetRenderTarget(null);
+            empty.Dispose();
 
             /* TOPOLOGY PATTERN CREATOR */
 
@@ -431,6 +439,11 @@ namespace BradeRix
             int sx = tileSize, sy = tileSize;
 
             Color[] cellcolors = new Color[sx * sy];
+            if (wall_tex != null)
+            {
+                wall_tex.Dispose();
+                change_tex.Dispose();
+            }
             wall_tex = new Texture2D(GraphicsDevice, sx, sy);
 
             for (int i = 0; i < sx; i++)
@@ -469,6 +482,20 @@ namespace BradeRix
         public override void Update(GameTime gameTime)
         {
             base.Update(gameTime);
+        }
+
+        public override void UnloadContent()
+        {
+            // The cached board textures go with the scene.
+            if (griglia != null)
+            {
+                griglia.Dispose();
+                color_back.Dispose();
+                bordo_totale.Dispose();
+                wall_tex.Dispose();
+                change_tex.Dispose();
+            }
+            base.UnloadContent();
         }
 
         protected override void on_fadeout_finished()

@@ -73,8 +73,8 @@ namespace EVVOVIA
                     for (int y = 0; y < csv_file.sizey; y++)
                     {
                         int val = 0;
-                        // Cells that fail to parse leave val at 0.
-                        int.TryParse(csv_file.data[y][x], out val);
+                        // Cells that fail to parse, or that a shorter row lacks, leave val at 0.
+                        int.TryParse(x < csv_file.data[y].Length ? csv_file.data[y][x] : null, out val);
                         table[x,y,0] = val;
                     }
                 }

@@ -34,6 +34,9 @@ namespace BradeRix.Tests
             Assert.Equal((3, 2, 1), (table.sizex, table.sizey, table.sizez));
             Assert.Equal(new[] { -11, 1, 0, 3, -2, 7 }, table.data);
             Assert.Equal(-2, table[1, 1, 0]);
+
+            // A shorter row and a trailing empty line read as zeros.
+            Assert.Equal(new[] { 1, 2, 3, 0, 0, 0 }, Read("1,2\n3\n\n").data);
         }
 
         [Fact]
