@@ -194,6 +194,7 @@ namespace BradeRix
                         break;
                     }
 
+            ReleaseBoard();
             MakePlayerTex();
             MakeWallTex();
 
@@ -206,14 +207,7 @@ namespace BradeRix
             UpdatePlayerColor(); //check for color cells
             player.UpdatePosition(); //snap position
 
-            // Clearing griglia makes Draw rebuild every cached texture for the new level size; the
-            // old ones are released first.
-            if (griglia != null)
-            {
-                griglia.Dispose();
-                color_back.Dispose();
-                bordo_totale.Dispose();
-            }
+            // Clearing griglia makes Draw rebuild every cached texture for the new level size.
             griglia = null;
             // Centres the board on the 1280x720 screen. Even heights are treated as one row
             // shorter. Example: 10x7 at 80 px gives (640-400, 360-280) = (240, 80). A 10x8 board
@@ -439,11 +433,6 @@ namespace BradeRix
             int sx = tileSize, sy = tileSize;
 
             Color[] cellcolors = new Color[sx * sy];
-            if (wall_tex != null)
-            {
-                wall_tex.Dispose();
-                change_tex.Dispose();
-            }
             wall_tex = new Texture2D(GraphicsDevice, sx, sy);
 
             for (int i = 0; i < sx; i++)
@@ -484,17 +473,28 @@ namespace BradeRix
             base.Update(gameTime);
         }
 
-        public override void UnloadContent()
+        /// <summary>
+        /// Releases the textures made for the current level, before the next level's or with the
+        /// scene.
+        /// </summary>
+        private void ReleaseBoard()
         {
-            // The cached board textures go with the scene.
+            if (wall_tex != null)
+            {
+                wall_tex.Dispose();
+                change_tex.Dispose();
+            }
             if (griglia != null)
             {
                 griglia.Dispose();
                 color_back.Dispose();
                 bordo_totale.Dispose();
-                wall_tex.Dispose();
-                change_tex.Dispose();
             }
+        }
+
+        public override void UnloadContent()
+        {
+            ReleaseBoard();
             base.UnloadContent();
         }
 
