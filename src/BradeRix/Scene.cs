@@ -48,9 +48,9 @@ namespace BradeRix
 
         private MouseState mouse, old_mouse;
 
-        protected SpriteFont h;
+        protected SpriteFont text_font;
 
-        protected Color l;
+        protected Color text_color;
 
         public Scene(ContentManager content, GraphicsDevice device, GraphicsDeviceManager graphics)
         {
@@ -59,7 +59,7 @@ namespace BradeRix
             this.graphics = graphics;
 
             // Near-black text colour with alpha 212 out of 255.
-            l = new Color(0,0,0,212);
+            text_color = new Color(0,0,0,212);
         }
 
         public virtual void Initialize()
@@ -90,7 +90,7 @@ namespace BradeRix
 
             white.SetData(colorArray);
             
-            h = Content.Load<SpriteFont>("Cursive");
+            text_font = Content.Load<SpriteFont>("Cursive");
         }
 
         /// <summary>
@@ -198,7 +198,7 @@ namespace BradeRix
                 string text = texts[i];
 
                 
-                spriteBatch.DrawString(h, text, new Vector2(areas[i].X, areas[i].Y), l);
+                spriteBatch.DrawString(text_font, text, new Vector2(areas[i].X, areas[i].Y), text_color);
             }
 
             if (fadeout > 0)

@@ -30,8 +30,8 @@ namespace BradeRix
 
             texts[0] = "enter to continue";
 
-            // Needs h from LoadContent, which Game1 calls first.
-            Vector2 size = h.MeasureString(texts[0]);
+            // Needs text_font from LoadContent, which Game1 calls first.
+            Vector2 size = text_font.MeasureString(texts[0]);
             // Aligns the label to the bottom-right corner of the 1280x720 screen.
             Vector2 pos = new Vector2(1280,720) - size ;
             areas[0] = new Rectangle((int)(pos.X), (int)(pos.Y), (int)(size.X), (int)(size.Y));
@@ -48,7 +48,7 @@ namespace BradeRix
             spring = Content.Load<Texture2D>("GFX/spring_overlay");
 
             // base.LoadContent loads this font again after this.
-            h = Content.Load<SpriteFont>("Cursive");
+            text_font = Content.Load<SpriteFont>("Cursive");
             
             PlayMusic();
 
@@ -105,17 +105,17 @@ namespace BradeRix
 
             // Centres the first line horizontally and half a line height above the vertical
             // centre; the second line sits half a line below it.
-            Vector2 origo = new Vector2(1280,720 - h.MeasureString(message).Y);
-            Vector2 pos = (origo - h.MeasureString(message))/2;
+            Vector2 origo = new Vector2(1280,720 - text_font.MeasureString(message).Y);
+            Vector2 pos = (origo - text_font.MeasureString(message))/2;
 
             
 
-            spriteBatch.DrawString(h, message, pos, Color.Black);
+            spriteBatch.DrawString(text_font, message, pos, Color.Black);
 
-            origo = new Vector2(1280, 720 + h.MeasureString(message2).Y);
-            pos = (origo - h.MeasureString(message2)) / 2;
+            origo = new Vector2(1280, 720 + text_font.MeasureString(message2).Y);
+            pos = (origo - text_font.MeasureString(message2)) / 2;
 
-            spriteBatch.DrawString(h, message2, pos, Color.Black);
+            spriteBatch.DrawString(text_font, message2, pos, Color.Black);
 
             pos += new Vector2(1280 - 420, 80 + 48);
 

@@ -43,18 +43,18 @@ namespace BradeRix
             texts[1] = "c for credits";
             texts[2] = "esc to quit";
 
-            Vector2 meas = h.MeasureString(texts[0]);
+            Vector2 meas = text_font.MeasureString(texts[0]);
             // The first line is centred on the screen.
             Vector2 where = (new Vector2(1280, 720) - meas) / 2;
             areas[0] = new Rectangle((int)where.X, (int)where.Y, (int)meas.X, (int)meas.Y);
             actions[0] = () => next_scene = "gameplay";
 
-            meas = h.MeasureString(texts[1]);
+            meas = text_font.MeasureString(texts[1]);
             where = new Vector2(1280 - meas.X, 720 - meas.Y) / 2 + new Vector2(0, meas.Y * 1.2f);
             areas[1] = new Rectangle((int)where.X, (int)where.Y, (int)meas.X, (int)meas.Y);
             actions[1] = () => next_scene = "credits";
 
-            meas = h.MeasureString(texts[2]);
+            meas = text_font.MeasureString(texts[2]);
             where = new Vector2(1280 - meas.X, 720 - meas.Y) / 2 + new Vector2(0, 2 * meas.Y * 1.2f);
             areas[2] = new Rectangle((int)where.X, (int)where.Y, (int)meas.X, (int)meas.Y);
             actions[2] = () => next_scene = "exit";

@@ -96,7 +96,7 @@ namespace BradeRix.Tests
                 string[] texts = (string[])Get(title, "texts");
                 Assert.Equal(new[] { "press enter to play", "c for credits", "esc to quit" }, texts);
 
-                SpriteFont font = (SpriteFont)Get(title, "h");
+                SpriteFont font = (SpriteFont)Get(title, "text_font");
                 Rectangle[] areas = (Rectangle[])Get(title, "areas");
                 for (int i = 0; i < texts.Length; i++)
                     Assert.Equal(font.MeasureString(texts[i]).ToPoint(), areas[i].Size);
