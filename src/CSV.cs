@@ -22,19 +22,19 @@ public class CSV
         sizex = 0;
         sizey = 0;
 
-        string tempo = "";
+        string line = "";
 
         while (!tr.EndOfStream)
         {
-            tempo = tr.ReadLine();
+            line = tr.ReadLine();
 
             // sizey counts every line read, including empty ones, which become a single empty
             // field.
             sizey++;
 
-            string[] values = tempo.Split(',');
+            string[] values = line.Split(',');
 
-            tempraw.Add(tempo);
+            tempraw.Add(line);
             tempdata.Add(values);
             if (sizex < values.Length)
             {
