@@ -216,18 +216,18 @@ namespace BradeRix
         }
 
         /// <summary>
-        /// Picks the edge-atlas column for one quadrant corner. pos1 and pos2 say whether the two
-        /// side neighbours share the colour, pos3 the diagonal. Result: 0 = fully enclosed, nothing
-        /// drawn; 2 = inner corner; 3 or 4 = straight edge; 1 = outer corner.
+        /// Picks the edge-atlas column for one quadrant corner. side1 and side2 say whether the two
+        /// side neighbours share the colour, diagonal whether the diagonal one does. Result: 0 =
+        /// fully enclosed, nothing drawn; 2 = inner corner; 3 or 4 = straight edge; 1 = outer corner.
         /// </summary>
-        private static int getVal(bool pos1, bool pos2, bool pos3)
+        private static int getCornerShape(bool side1, bool side2, bool diagonal)
         {
             int val = 0;
-            if (pos1)
+            if (side1)
             {
-                if (pos2)
+                if (side2)
                 {
-                    if (!pos3)
+                    if (!diagonal)
                         val = 2;
                     else
                         val = 0;
@@ -236,7 +236,7 @@ namespace BradeRix
                     val = 3;
             }
             else
-                if (pos2)
+                if (side2)
                     val = 4;
                 else
                     val = 1;
@@ -247,21 +247,21 @@ namespace BradeRix
         private void MakeGrid()
         {
             int sizex = tileSize, sizey = tileSize;
-            Texture2D empty = new Texture2D(GraphicsDevice, sizex, sizey);
+            Texture2D grid_tile = new Texture2D(GraphicsDevice, sizex, sizey);
 
-            Color[] posters = new Color[sizex * sizey];
+            Color[] tile_pixels = new Color[sizex * sizey];
             foreach (int i in Enumerable.Range(0, sizex))
                 foreach (int j in Enumerable.Range(0, sizey))
                 {
                     // Each tile is transparent except a 2-pixel light-grey line on its top and
                     // left, so tiling the image draws grid lines.
                     if (i > 1 && j > 1)
-                        posters[i + j * sizex] = Color.Transparent;
+                        tile_pixels[i + j * sizex] = Color.Transparent;
                     else
-                        posters[i + j * sizex] = Color.LightGray;
+                        tile_pixels[i + j * sizex] = Color.LightGray;
                 }
 
-            empty.SetData(posters);
+            grid_tile.SetData(tile_pixels);
 
             // No multisampling: MonoGame takes a count of 1 as a multisampled target, which stays
             // empty here.
@@ -275,17 +275,17 @@ namespace BradeRix
             int offsetx = (1280 / tileSize - level.sizex) % 2 * tileSize / 2;
             int offsety = 0;
             // Starting at -1 covers the strip left uncovered by the offset.
-            for (float i = -1; i < (1280 / sizex); i++) /*create a table with all posters drawn*/
+            for (float i = -1; i < (1280 / sizex); i++) /*create a table with all tiles drawn*/
                 for (float j = -1; j < (720 / sizey); j++)
-                    spriteBatch.Draw(empty, new Vector2((float)(i * sizex + offsetx), (float)(j * sizex + offsety)), Color.White);
+                    spriteBatch.Draw(grid_tile, new Vector2((float)(i * sizex + offsetx), (float)(j * sizex + offsety)), Color.White);
             spriteBatch.End();
             GraphicsDevice.SetRenderTarget(null);
-            empty.Dispose();
+            grid_tile.Dispose();
 
             /* TOPOLOGY PATTERN CREATOR */
 
             Table connections = new Table(level.sizex, level.sizey, 7 * 4);
-            bool vert, orz, diag;
+            bool side1, side2, diagonal;
             foreach (int posx in Enumerable.Range(0, level.sizex))
                 foreach (int posy in Enumerable.Range(0, level.sizey)) /*select a spot in level*/
                 {
@@ -300,45 +300,45 @@ namespace BradeRix
                             // Quadrant 0 is top-left: it checks left, up and up-left. Quadrants 1,
                             // 2 and 3 go clockwise through top-right, bottom-right and
                             // bottom-left.
-                            vert = posx > 0 ? verify(level[posx - 1, posy, 0], current_comp) : false; /*tell if contiguous*/
-                            orz = posy > 0 ? verify(level[posx, posy - 1, 0], current_comp) : false;
+                            side1 = posx > 0 ? verify(level[posx - 1, posy, 0], current_comp) : false; /*tell if contiguous*/
+                            side2 = posy > 0 ? verify(level[posx, posy - 1, 0], current_comp) : false;
                             // The diagonal only matters when both sides connect. Otherwise the
                             // corner shape is set by the sides alone.
-                            diag = (posx > 0 && posy > 0) ? (vert && orz && verify(level[posx - 1, posy - 1, 0], current_comp)) : false;
+                            diagonal = (posx > 0 && posy > 0) ? (side1 && side2 && verify(level[posx - 1, posy - 1, 0], current_comp)) : false;
 
-                            connections[posx, posy, part * 4] = getVal(vert, orz, diag);
+                            connections[posx, posy, part * 4] = getCornerShape(side1, side2, diagonal);
 
-                            vert = posy > 0 ? verify(level[posx, posy - 1, 0], current_comp) : false;
-                            orz = posx < level.sizex - 1 ? verify(level[posx + 1, posy, 0], current_comp) : false;
-                            diag = (posx < level.sizex - 1 && posy > 0) ? (vert && orz && verify(level[posx + 1, posy - 1, 0], current_comp)) : false;
+                            side1 = posy > 0 ? verify(level[posx, posy - 1, 0], current_comp) : false;
+                            side2 = posx < level.sizex - 1 ? verify(level[posx + 1, posy, 0], current_comp) : false;
+                            diagonal = (posx < level.sizex - 1 && posy > 0) ? (side1 && side2 && verify(level[posx + 1, posy - 1, 0], current_comp)) : false;
 
-                            connections[posx, posy, part * 4 + 1] = getVal(vert, orz, diag);
+                            connections[posx, posy, part * 4 + 1] = getCornerShape(side1, side2, diagonal);
 
-                            vert = posx < level.sizex - 1 ? verify(level[posx + 1, posy, 0], current_comp) : false;
-                            orz = posy < level.sizey - 1 ? verify(level[posx, posy + 1, 0], current_comp) : false;
-                            diag = (posx < level.sizex - 1 && posy < level.sizey - 1) ? (vert && orz && verify(level[posx + 1, posy + 1, 0], current_comp)) : false;
+                            side1 = posx < level.sizex - 1 ? verify(level[posx + 1, posy, 0], current_comp) : false;
+                            side2 = posy < level.sizey - 1 ? verify(level[posx, posy + 1, 0], current_comp) : false;
+                            diagonal = (posx < level.sizex - 1 && posy < level.sizey - 1) ? (side1 && side2 && verify(level[posx + 1, posy + 1, 0], current_comp)) : false;
 
-                            connections[posx, posy, part * 4 + 2] = getVal(vert, orz, diag);
+                            connections[posx, posy, part * 4 + 2] = getCornerShape(side1, side2, diagonal);
 
-                            vert = posy < level.sizey - 1 ? verify(level[posx, posy + 1, 0], current_comp) : false;
-                            orz = posx > 0 ? verify(level[posx - 1, posy, 0], current_comp) : false;
-                            diag = (posx > 0 && posy < level.sizey - 1) ? (vert && orz && verify(level[posx - 1, posy + 1, 0], current_comp)) : false;
+                            side1 = posy < level.sizey - 1 ? verify(level[posx, posy + 1, 0], current_comp) : false;
+                            side2 = posx > 0 ? verify(level[posx - 1, posy, 0], current_comp) : false;
+                            diagonal = (posx > 0 && posy < level.sizey - 1) ? (side1 && side2 && verify(level[posx - 1, posy + 1, 0], current_comp)) : false;
 
-                            connections[posx, posy, part * 4 + 3] = getVal(vert, orz, diag);
+                            connections[posx, posy, part * 4 + 3] = getCornerShape(side1, side2, diagonal);
                         }
                     }
                 }
 
             //Edges
 
-            Texture2D tx = Content.Load<Texture2D>("GFX/bordo");
+            Texture2D edge_atlas = Content.Load<Texture2D>("GFX/bordo");
 
             bordo_totale = new RenderTarget2D(GraphicsDevice, level.sizex * tileSize, level.sizey * tileSize);
 
             GraphicsDevice.SetRenderTarget(bordo_totale);
             GraphicsDevice.Clear(Color.Transparent);
 
-            Rectangle cic = new Rectangle(0, 0, tileSize / 2, tileSize / 2);
+            Rectangle edge_source = new Rectangle(0, 0, tileSize / 2, tileSize / 2);
             Vector2 pos = new Vector2(0, 0);
 
             spriteBatch.Begin();
@@ -359,10 +359,10 @@ namespace BradeRix
                                     // The column of the bordo atlas is chosen by c_val, and each
                                     // quadrant is rotated by subpart * 90 degrees around the
                                     // centre of its quarter tile.
-                                    cic.X = (c_val - 1) * tileSize / 2;
+                                    edge_source.X = (c_val - 1) * tileSize / 2;
                                     pos.X = px * tileSize + (subpart == 1 || subpart == 2 ? tileSize / 2 : 0) + tileSize / 4;
                                     pos.Y = py * tileSize + (subpart == 2 || subpart == 3 ? tileSize / 2 : 0) + tileSize / 4;
-                                    spriteBatch.Draw(tx, pos, cic, colors[color_part] /*color*/, (float)(Math.PI / 2) * subpart,
+                                    spriteBatch.Draw(edge_atlas, pos, edge_source, colors[color_part] /*color*/, (float)(Math.PI / 2) * subpart,
                                         Vector2.One * (float)tileSize / 4, 1.0f, SpriteEffects.None, 0);
                                 }
                             }
@@ -372,7 +372,7 @@ namespace BradeRix
             spriteBatch.End();
             GraphicsDevice.SetRenderTarget(null);
 
-            cic = new Rectangle(0, tileSize / 2, tileSize / 2, tileSize / 2);
+            edge_source = new Rectangle(0, tileSize / 2, tileSize / 2, tileSize / 2);
 
             GraphicsDevice.SetRenderTarget(color_back);
             GraphicsDevice.Clear(Color.Transparent);
@@ -398,16 +398,16 @@ namespace BradeRix
                                     // row as a plain fill.
                                     if (c_val == 0)
                                         c_val = 5;
-                                    cic.X = (c_val - 1) * tileSize / 2;
+                                    edge_source.X = (c_val - 1) * tileSize / 2;
                                     pos.X = px * tileSize + (subpart == 1 || subpart == 2 ? tileSize / 2 : 0) + tileSize / 4;
                                     pos.Y = py * tileSize + (subpart == 2 || subpart == 3 ? tileSize / 2 : 0) + tileSize / 4;
-                                    spriteBatch.Draw(tx, pos, cic, colors[color_part] /*color*/, (float)(Math.PI / 2) * subpart,
+                                    spriteBatch.Draw(edge_atlas, pos, edge_source, colors[color_part] /*color*/, (float)(Math.PI / 2) * subpart,
                                         Vector2.One * (float)tileSize / 4, 1.0f, SpriteEffects.None, 0);
                                     // Black is drawn twice more in a green tint so the target area
                                     // stays visible against the dark board.
                                     if (color_part == (int)Colr.K)
                                         for (int xx = 0; xx < 2; xx++) /*brighten the black components*/
-                                            spriteBatch.Draw(tx, pos, cic, color_special /*color*/, (float)(Math.PI / 2) * subpart,
+                                            spriteBatch.Draw(edge_atlas, pos, edge_source, color_special /*color*/, (float)(Math.PI / 2) * subpart,
                                         Vector2.One * (float)tileSize / 4, 1.0f, SpriteEffects.None, 0);
                                 }//portion of the cell drawn
                             }
