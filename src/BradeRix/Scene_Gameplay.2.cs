@@ -55,8 +55,8 @@ namespace BradeRix
 
         int _level_index;
 
-        Texture2D pennello1;
-        Texture2D pennello2;
+        Texture2D brush_overlay;
+        Texture2D paint_overlay;
 
         SoundEffect victory;
         SoundEffect gomma;
@@ -119,8 +119,8 @@ namespace BradeRix
             spriteBatch = new SpriteBatch(GraphicsDevice);
             background = Content.Load<Texture2D>("GFX/game_bkg");
             spring = Content.Load<Texture2D>("GFX/spring_overlay");
-            pennello1 = Content.Load<Texture2D>("GFX/brush_overlay");
-            pennello2 = Content.Load<Texture2D>("GFX/paint_overlay");
+            brush_overlay = Content.Load<Texture2D>("GFX/brush_overlay");
+            paint_overlay = Content.Load<Texture2D>("GFX/paint_overlay");
             drop = Content.Load<Texture2D>("GFX/drop_overlay");
             cmy = Content.Load<Texture2D>("GFX/CMY");
             bucket = Content.Load<Texture2D>("GFX/bucket");
@@ -603,24 +603,24 @@ namespace BradeRix
         /// </summary>
         private bool check_win()
         {
-            int r = 0;
-            int item;
-            SCasella item2;
+            int done = 0;
+            int target;
+            SCasella last_stroke;
             for (int i = 0; i < level.sizex; i++)
                 for (int j = 0; j < level.sizey; j++)
                 {//iterate the whole grid
-                    item = level[i, j, 0];
-                    if (item <= 0)
-                        r++;
+                    target = level[i, j, 0];
+                    if (target <= 0)
+                        done++;
                     else
                     {
-                        item2 = player.scia_disegno.FindLast(s => (s.x == i) && (s.y == j));
-                        if (item2 != null)
-                            if (item2.color == level[i, j, 0])
-                                r++;
+                        last_stroke = player.scia_disegno.FindLast(s => (s.x == i) && (s.y == j));
+                        if (last_stroke != null)
+                            if (last_stroke.color == level[i, j, 0])
+                                done++;
                     }
                 }
-            if (r == level.sizex * level.sizey) return true;
+            if (done == level.sizex * level.sizey) return true;
             return false;
         }
 
@@ -651,20 +651,20 @@ namespace BradeRix
                 spriteBatch.Draw(color_back, centering, new Color(64, 64, 64, 64));
 
             spriteBatch.Draw(spring, Vector2.Zero, Color.White);
-            Rectangle siciario = new Rectangle(0, 0, tileSize, tileSize);
+            Rectangle stroke_source = new Rectangle(0, 0, tileSize, tileSize);
             // A single stroke entry is not drawn.
             if (player.scia_disegno.Count > 1)
                 foreach (var item in player.scia_disegno)
                 {
-                    siciario.X = tileSize * item.t;
-                    spriteBatch.Draw(scia, new Vector2(item.x * tileSize + tileSize / 2 + centering.X, item.y * tileSize + tileSize / 2 + centering.Y), siciario, colors[item.color], item.r * (float)Math.PI / 2, Vector2.One * (float)tileSize / 2,
+                    stroke_source.X = tileSize * item.t;
+                    spriteBatch.Draw(scia, new Vector2(item.x * tileSize + tileSize / 2 + centering.X, item.y * tileSize + tileSize / 2 + centering.Y), stroke_source, colors[item.color], item.r * (float)Math.PI / 2, Vector2.One * (float)tileSize / 2,
                         1.0f, SpriteEffects.None, 0);
                     // Column 5 of the stroke atlas overlays the previous colour when this stroke
                     // covered a different one.
                     if (item.lastColor > 0 && item.lastColor != item.color)
                     {
-                        siciario.X = tileSize * 5;
-                        spriteBatch.Draw(scia, new Vector2(item.x * tileSize + tileSize / 2 + centering.X, item.y * tileSize + tileSize / 2 + centering.Y), siciario, colors[item.lastColor], item.r * (float)Math.PI / 2, Vector2.One * (float)tileSize / 2,
+                        stroke_source.X = tileSize * 5;
+                        spriteBatch.Draw(scia, new Vector2(item.x * tileSize + tileSize / 2 + centering.X, item.y * tileSize + tileSize / 2 + centering.Y), stroke_source, colors[item.lastColor], item.r * (float)Math.PI / 2, Vector2.One * (float)tileSize / 2,
                             1.0f, SpriteEffects.None, 0);
                     }
                 }
@@ -683,8 +683,8 @@ namespace BradeRix
                             spriteBatch.Draw(bucket, p + centering, Color.White);
                         }
 
-            spriteBatch.Draw(pennello1, player.pos + centering + new Vector2(1*tileSize*0.4f, -1*tileSize*0.4f), null, Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0);
-            spriteBatch.Draw(pennello2, player.pos + centering + new Vector2(1 * tileSize * 0.4f, -1 * tileSize * 0.4f), null, colors[player.C], 0, Vector2.Zero, 1f, SpriteEffects.None, 0);
+            spriteBatch.Draw(brush_overlay, player.pos + centering + new Vector2(1*tileSize*0.4f, -1*tileSize*0.4f), null, Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0);
+            spriteBatch.Draw(paint_overlay, player.pos + centering + new Vector2(1 * tileSize * 0.4f, -1 * tileSize * 0.4f), null, colors[player.C], 0, Vector2.Zero, 1f, SpriteEffects.None, 0);
             spriteBatch.Draw(cmy, new Vector2(1280 - cmy.Width * 0.80f, -12), Color.White);
 
            // The "0 0" format spaces the digits, e.g. 12 -> "1 2".
