@@ -212,7 +212,7 @@ namespace BradeRix
             // Centres the board on the 1280x720 screen. Even heights are treated as one row
             // shorter. Example: 10x7 at 80 px gives (640-400, 360-280) = (240, 80). A 10x8 board
             // also gives y = 80.
-            centering = new Vector2(1280, 720) / 2 - new Vector2(level.sizex, level.sizey - (level.sizey + 1) % 2) / 2 * (float)tileSize;
+            centering = new Vector2(1280, 720) / 2 - new Vector2(level.sizex, level.sizey - (level.sizey + 1) % 2) / 2 * tileSize;
         }
 
         /// <summary>
@@ -277,7 +277,7 @@ namespace BradeRix
             // Starting at -1 covers the strip left uncovered by the offset.
             for (float i = -1; i < (1280 / sizex); i++) /*create a table with all tiles drawn*/
                 for (float j = -1; j < (720 / sizey); j++)
-                    spriteBatch.Draw(grid_tile, new Vector2((float)(i * sizex + offsetx), (float)(j * sizex + offsety)), Color.White);
+                    spriteBatch.Draw(grid_tile, new Vector2(i * sizex + offsetx, j * sizex + offsety), Color.White);
             spriteBatch.End();
             GraphicsDevice.SetRenderTarget(null);
             grid_tile.Dispose();
@@ -363,7 +363,7 @@ namespace BradeRix
                                     pos.X = px * tileSize + (subpart == 1 || subpart == 2 ? tileSize / 2 : 0) + tileSize / 4;
                                     pos.Y = py * tileSize + (subpart == 2 || subpart == 3 ? tileSize / 2 : 0) + tileSize / 4;
                                     spriteBatch.Draw(edge_atlas, pos, edge_source, colors[color_part] /*color*/, (float)(Math.PI / 2) * subpart,
-                                        Vector2.One * (float)tileSize / 4, 1.0f, SpriteEffects.None, 0);
+                                        Vector2.One * tileSize / 4, 1.0f, SpriteEffects.None, 0);
                                 }
                             }
                         }
@@ -402,13 +402,13 @@ namespace BradeRix
                                     pos.X = px * tileSize + (subpart == 1 || subpart == 2 ? tileSize / 2 : 0) + tileSize / 4;
                                     pos.Y = py * tileSize + (subpart == 2 || subpart == 3 ? tileSize / 2 : 0) + tileSize / 4;
                                     spriteBatch.Draw(edge_atlas, pos, edge_source, colors[color_part] /*color*/, (float)(Math.PI / 2) * subpart,
-                                        Vector2.One * (float)tileSize / 4, 1.0f, SpriteEffects.None, 0);
+                                        Vector2.One * tileSize / 4, 1.0f, SpriteEffects.None, 0);
                                     // Black is drawn twice more in a green tint so the target area
                                     // stays visible against the dark board.
                                     if (color_part == (int)Colr.K)
                                         for (int xx = 0; xx < 2; xx++) /*brighten the black components*/
                                             spriteBatch.Draw(edge_atlas, pos, edge_source, color_special /*color*/, (float)(Math.PI / 2) * subpart,
-                                        Vector2.One * (float)tileSize / 4, 1.0f, SpriteEffects.None, 0);
+                                        Vector2.One * tileSize / 4, 1.0f, SpriteEffects.None, 0);
                                 }//portion of the cell drawn
                             }
                         }
@@ -657,14 +657,14 @@ namespace BradeRix
                 foreach (var item in player.scia_disegno)
                 {
                     stroke_source.X = tileSize * item.t;
-                    spriteBatch.Draw(scia, new Vector2(item.x * tileSize + tileSize / 2 + centering.X, item.y * tileSize + tileSize / 2 + centering.Y), stroke_source, colors[item.color], item.r * (float)Math.PI / 2, Vector2.One * (float)tileSize / 2,
+                    spriteBatch.Draw(scia, new Vector2(item.x * tileSize + tileSize / 2 + centering.X, item.y * tileSize + tileSize / 2 + centering.Y), stroke_source, colors[item.color], item.r * (float)Math.PI / 2, Vector2.One * tileSize / 2,
                         1.0f, SpriteEffects.None, 0);
                     // Column 5 of the stroke atlas overlays the previous colour when this stroke
                     // covered a different one.
                     if (item.lastColor > 0 && item.lastColor != item.color)
                     {
                         stroke_source.X = tileSize * 5;
-                        spriteBatch.Draw(scia, new Vector2(item.x * tileSize + tileSize / 2 + centering.X, item.y * tileSize + tileSize / 2 + centering.Y), stroke_source, colors[item.lastColor], item.r * (float)Math.PI / 2, Vector2.One * (float)tileSize / 2,
+                        spriteBatch.Draw(scia, new Vector2(item.x * tileSize + tileSize / 2 + centering.X, item.y * tileSize + tileSize / 2 + centering.Y), stroke_source, colors[item.lastColor], item.r * (float)Math.PI / 2, Vector2.One * tileSize / 2,
                             1.0f, SpriteEffects.None, 0);
                     }
                 }
