@@ -79,23 +79,23 @@ namespace BradeRix
 
             // Starts at (64, 36); the first name is placed 128 pixels below and 32 to the right,
             // then every later line 86 pixels lower.
-            Vector2 title = new Vector2(64,36);
-            Vector2 pos = new Vector2(0, 1 * 80 + 6);
+            Vector2 line = new Vector2(64,36);
+            Vector2 line_step = new Vector2(0, 1 * 80 + 6);
 
-            spriteBatch.DrawString(font, "Global Game Jam 2014", title, Color.Black);
-            title += new Vector2(32, 80 + 48);
-            spriteBatch.DrawString(font, "Dario", title, Color.Black);
-            title += pos;
-            spriteBatch.DrawString(font, "Fabio", title, Color.Black);
-            title += pos;
-            spriteBatch.DrawString(font, "Lorenzo", title, Color.Black);
-            title += pos;
-            spriteBatch.DrawString(font, "Tommaso", title, Color.Black);
-            title += pos;
-            spriteBatch.DrawString(font, "Paolo", title, Color.Black);
-            title += pos;
-            spriteBatch.DrawString(font, "Renato", title, Color.Black);
-            title += pos;
+            spriteBatch.DrawString(font, "Global Game Jam 2014", line, Color.Black);
+            line += new Vector2(32, 80 + 48);
+            spriteBatch.DrawString(font, "Dario", line, Color.Black);
+            line += line_step;
+            spriteBatch.DrawString(font, "Fabio", line, Color.Black);
+            line += line_step;
+            spriteBatch.DrawString(font, "Lorenzo", line, Color.Black);
+            line += line_step;
+            spriteBatch.DrawString(font, "Tommaso", line, Color.Black);
+            line += line_step;
+            spriteBatch.DrawString(font, "Paolo", line, Color.Black);
+            line += line_step;
+            spriteBatch.DrawString(font, "Renato", line, Color.Black);
+            line += line_step;
 
             // Draws the overlay mirrored and aligned to the right edge of the 1280-wide screen.
             spriteBatch.Draw(spring, new Vector2(1280 - spring.Width, 0), null, Color.White, 0.0f, Vector2.Zero, 1.0f, SpriteEffects.FlipHorizontally, 0.0f);
