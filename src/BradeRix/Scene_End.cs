@@ -117,8 +117,6 @@ namespace BradeRix
 
             spriteBatch.DrawString(text_font, message2, pos, Color.Black);
 
-            pos += new Vector2(1280 - 420, 80 + 48);
-
             spriteBatch.End();
 
             base.Draw(gameTime);
