@@ -60,10 +60,10 @@ namespace BradeRix
             base.Update(gameTime);
         }
 
-        private void process_scene_change(string p)
+        private void process_scene_change(string scene_name)
         {
             Scene old = scene;
-            switch (p)
+            switch (scene_name)
             {
                 case "gameplay":
                     scene = new Scene_Gameplay(Content, GraphicsDevice, graphics);

@@ -419,11 +419,11 @@ namespace BradeRix
         }
 
         /// <summary>
-        /// True when the cell p contains every colour bit of val, whatever its sign.
+        /// True when the cell contains every colour bit of val, whatever its sign.
         /// </summary>
-        private bool verify(int p, int val)
+        private bool verify(int cell, int val)
         {
-            return (Math.Abs(p) & val) == val;
+            return (Math.Abs(cell) & val) == val;
         }
 
 
